@@ -220,6 +220,7 @@ namespace Monster_Maker
             Monster mon;
             Stream stream = File.Open(filename, FileMode.Open);
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bin = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            bin.Binder = new MonsterBinder();
 
             mon = (Monster)bin.Deserialize(stream);
             stream.Close();
@@ -557,6 +558,26 @@ namespace Monster_Maker
                 powers = unsortedPow;
 
 
+        }
+    }
+
+    // lets loadMonster make only the types that a saved monster holds
+    class MonsterBinder : SerializationBinder
+    {
+        private static Type[] allowed = { typeof(Monster), typeof(Power), typeof(Aura), typeof(TextSection),
+            typeof(Dictionary<ListViewItem, Power>), typeof(Dictionary<ListViewItem, Aura>),
+            typeof(Dictionary<ListViewItem, TextSection>), typeof(KeyValuePair<ListViewItem, Power>),
+            typeof(KeyValuePair<ListViewItem, Aura>), typeof(KeyValuePair<ListViewItem, TextSection>),
+            EqualityComparer<ListViewItem>.Default.GetType(), typeof(ListViewItem),
+            typeof(System.Drawing.Color), typeof(System.Drawing.Font),
+            typeof(System.Drawing.FontStyle), typeof(System.Drawing.GraphicsUnit) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (Array.IndexOf(allowed, type) < 0)
+                throw new SerializationException("A monster file cannot hold " + typeName);
+            return type;
         }
     }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using Xunit;
 
@@ -90,6 +91,11 @@ namespace Monster_Maker
             opened.openFile(file);
             Assert.Equal(values(form), values(opened));
             Assert.Contains("Solo", values(opened));
+
+            // a file that holds any other type is refused before that type is made
+            using (Stream stream = File.Create(file))
+                new BinaryFormatter().Serialize(stream, new System.Version(1, 2));
+            Assert.Throws<SerializationException>(() => opened.openFile(file));
         }
 
         [Fact]
