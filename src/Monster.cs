@@ -211,8 +211,14 @@ namespace Monster_Maker
 
             Stream stream = File.Open(filename, FileMode.Create);
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bin = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            bin.Serialize(stream, monster);
-            stream.Close();
+            try
+            {
+                bin.Serialize(stream, monster);
+            }
+            finally
+            {
+                stream.Close();
+            }
         }
 
         public static Monster loadMonster(string filename)
@@ -222,8 +228,14 @@ namespace Monster_Maker
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bin = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
             bin.Binder = new MonsterBinder();
 
-            mon = (Monster)bin.Deserialize(stream);
-            stream.Close();
+            try
+            {
+                mon = (Monster)bin.Deserialize(stream);
+            }
+            finally
+            {
+                stream.Close();
+            }
             return mon;
         }
 
