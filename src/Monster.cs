@@ -61,6 +61,7 @@ namespace Monster_Maker
             size = "";
             origin = "";
             type = "";
+            keywords = "";
             senses = "";
             immune = "";
             resist = "";
@@ -80,6 +81,7 @@ namespace Monster_Maker
             will = 1;
             savingThrows = "";
             regeneration = "";
+            hpComment = "";
             actionPoints = 1;
             str = 1;
             dex = 1;
