@@ -168,44 +168,44 @@ namespace Monster_Maker
 
         public void GetObjectData(SerializationInfo info, StreamingContext ctxt)
         {
-            info.AddValue("name", (object)name);
-            info.AddValue("status", (object)status);
-            info.AddValue("role", (object)role);
-            info.AddValue("size", (object)size);
-            info.AddValue("origin", (object)origin);
-            info.AddValue("type", (object)type);
-            info.AddValue("keywords", (object)keywords);
-            info.AddValue("senses", (object)senses);
-            info.AddValue("immune", (object)immune);
-            info.AddValue("resist", (object)resist);
-            info.AddValue("vulnerable", (object)vulnerable);
-            info.AddValue("speed", (object)speed);
-            info.AddValue("skills", (object)skills);
-            info.AddValue("equipment", (object)equipment);
-            info.AddValue("languages", (object)languages);
-            info.AddValue("alignment", (object)alignment);
-            info.AddValue("level", (decimal)level);
-            info.AddValue("initiative", (decimal) initiative);
-            info.AddValue("hp", (decimal) hp);
-            info.AddValue("ac", (decimal) ac);
-            info.AddValue("fortitude", (decimal) fortitude);
-            info.AddValue("reflex", (decimal) reflex);
-            info.AddValue("will", (decimal) will);
-            info.AddValue("savingThrows", (object)savingThrows);
-            info.AddValue("actionPoints", (decimal)actionPoints);
-            info.AddValue("str", (decimal) str);
-            info.AddValue("dex", (decimal) dex);
-            info.AddValue("con", (decimal) con);
-            info.AddValue("Int", (decimal) Int);
-            info.AddValue("wis", (decimal) wis);
-            info.AddValue("cha", (decimal) cha);
+            info.AddValue("name", name);
+            info.AddValue("status", status);
+            info.AddValue("role", role);
+            info.AddValue("size", size);
+            info.AddValue("origin", origin);
+            info.AddValue("type", type);
+            info.AddValue("keywords", keywords);
+            info.AddValue("senses", senses);
+            info.AddValue("immune", immune);
+            info.AddValue("resist", resist);
+            info.AddValue("vulnerable", vulnerable);
+            info.AddValue("speed", speed);
+            info.AddValue("skills", skills);
+            info.AddValue("equipment", equipment);
+            info.AddValue("languages", languages);
+            info.AddValue("alignment", alignment);
+            info.AddValue("level", level);
+            info.AddValue("initiative", initiative);
+            info.AddValue("hp", hp);
+            info.AddValue("ac", ac);
+            info.AddValue("fortitude", fortitude);
+            info.AddValue("reflex", reflex);
+            info.AddValue("will", will);
+            info.AddValue("savingThrows", savingThrows);
+            info.AddValue("actionPoints", actionPoints);
+            info.AddValue("str", str);
+            info.AddValue("dex", dex);
+            info.AddValue("con", con);
+            info.AddValue("Int", Int);
+            info.AddValue("wis", wis);
+            info.AddValue("cha", cha);
 
             info.AddValue("powers", powers);
             info.AddValue("auras", auras);
-            info.AddValue("leader", (bool)leader);
-            info.AddValue("regeneration", (object)regeneration);
-            info.AddValue("hpComment", (object)hpComment);
-            info.AddValue("textSecs", (object)textSecs);
+            info.AddValue("leader", leader);
+            info.AddValue("regeneration", regeneration);
+            info.AddValue("hpComment", hpComment);
+            info.AddValue("textSecs", textSecs);
         }
 
         public static void saveMonster(string filename, Monster monster)
@@ -621,12 +621,12 @@ namespace Monster_Maker
 
         public void GetObjectData(SerializationInfo info, StreamingContext ctxt)
         {
-            info.AddValue("name", (object)name);
-            info.AddValue("icon", (object)icon);
-            info.AddValue("action", (object)action);
-            info.AddValue("recharge", (object)recharge);
-            info.AddValue("keywords", (object)keywords);
-            info.AddValue("text", (object)text);
+            info.AddValue("name", name);
+            info.AddValue("icon", icon);
+            info.AddValue("action", action);
+            info.AddValue("recharge", recharge);
+            info.AddValue("keywords", keywords);
+            info.AddValue("text", text);
         }
 
         public ListViewItem makeKey()
@@ -660,10 +660,10 @@ namespace Monster_Maker
 
         public void GetObjectData(SerializationInfo info, StreamingContext ctxt)
         {
-            info.AddValue("name", (object)name);
-            info.AddValue("keywords", (object)keywords);
-            info.AddValue("text", (object)text);
-            info.AddValue("range", (decimal)range);
+            info.AddValue("name", name);
+            info.AddValue("keywords", keywords);
+            info.AddValue("text", text);
+            info.AddValue("range", range);
         }
 
         public ListViewItem makeKey()
