@@ -98,7 +98,6 @@ namespace Monster_Maker
         public Monster(SerializationInfo info, StreamingContext ctxt)
         {
             name = (string)info.GetValue("name", typeof(string));
-            name = (string)info.GetValue("name", typeof(string));
             status = (string)info.GetValue("status", typeof(string));
             role = (string)info.GetValue("role", typeof(string));
             size = (string)info.GetValue("size", typeof(string));
