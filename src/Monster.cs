@@ -289,10 +289,10 @@ namespace Monster_Maker
 
 
 
-            string pluth = "+";
+            string initiativeSign = "+";
 
             if (initiative < 0)
-                pluth = "";
+                initiativeSign = "";
 
             tw.WriteLine("<td><span class=exp>XP " + xp.ToString("N0") + "</span></td>");
             tw.WriteLine("</tr>");
@@ -308,7 +308,7 @@ namespace Monster_Maker
 
             tw.WriteLine("<tr>");
             tw.WriteLine("<td width=150><span class=initiative><b>Initiative</b> " +
-                pluth + initiative + "</span></td>");
+                initiativeSign + initiative + "</span></td>");
             tw.WriteLine("<td><span class=senses><b>Senses</b> " + senses + "</span></td>");
             tw.WriteLine("</tr>");
             tw.WriteLine("</table>");
@@ -319,12 +319,12 @@ namespace Monster_Maker
             foreach (ListViewItem key in auras.Keys)
             {
                 Aura aur = auras[key];
-                string aurName = "";
+                string aurKeywords = "";
                 if (aur.keywords != "")
-                    aurName = " (" + aur.keywords + ")";
+                    aurKeywords = " (" + aur.keywords + ")";
 
                 tw.WriteLine("<tr class=mainstats>");
-                tw.WriteLine("<td><span class=aura><b>" + aur.name + aurName +
+                tw.WriteLine("<td><span class=aura><b>" + aur.name + aurKeywords +
                     "</b> aura " + aur.range.ToString() + "; " + aur.text + "</span></td>");
                 tw.WriteLine("</tr>");
             }
