@@ -12,14 +12,6 @@ namespace Monster_Maker
             return File.ReadAllText(file);
         }
 
-        private static Monster filled()
-        {
-            Monster monster = new Monster();
-            monster.keywords = "";
-            monster.hpComment = "";
-            return monster;
-        }
-
         private static Power addPower(Monster monster, string name, string icon, string action, string recharge)
         {
             Power pow = new Power();
@@ -39,7 +31,7 @@ namespace Monster_Maker
         [InlineData("Soldier", "Solo", "XP 625")]
         public void XpFollowsLevelRoleAndStatus(string role, string status, string xp)
         {
-            Monster monster = filled();
+            Monster monster = new Monster();
             monster.level = 2;
             monster.role = role;
             monster.status = status;
@@ -49,7 +41,7 @@ namespace Monster_Maker
         [Fact]
         public void MinionHasNoBloodiedValue()
         {
-            Monster monster = filled();
+            Monster monster = new Monster();
             monster.hp = 45;
             Assert.Contains("<b>HP</b> 45; <b>Bloodied</b> 22</span>", export(monster));
             monster.role = "Minion";
@@ -60,7 +52,7 @@ namespace Monster_Maker
         [Fact]
         public void AbilityModifiersAddHalfTheLevel()
         {
-            Monster monster = filled();
+            Monster monster = new Monster();
             monster.level = 5;
             monster.str = 18;
             monster.dex = 8;
@@ -76,7 +68,7 @@ namespace Monster_Maker
         [Fact]
         public void OptionalRowsFollowTheirFields()
         {
-            Monster monster = filled();
+            Monster monster = new Monster();
             monster.immune = "fire";
             monster.vulnerable = "5 radiant";
             monster.hpComment = "see below";
@@ -85,7 +77,7 @@ namespace Monster_Maker
             Assert.Contains("<b>Action Points</b> 1", html);
             Assert.Contains("<b>Bloodied</b> 0; see below</span>", html);
 
-            monster = filled();
+            monster = new Monster();
             monster.actionPoints = 0;
             html = export(monster);
             foreach (string row in new[] { "damagetypemodifiers", "Action Points", "Regeneration",
@@ -96,7 +88,7 @@ namespace Monster_Maker
         [Fact]
         public void PowersAreListedInIconOrder()
         {
-            Monster monster = filled();
+            Monster monster = new Monster();
             addPower(monster, "Blast", "Area", "", "");
             addPower(monster, "Howl", "None", "", "");
             addPower(monster, "Claw", "Basic Melee", "", "");
@@ -110,7 +102,7 @@ namespace Monster_Maker
         [Fact]
         public void PowerHeadShowsActionRechargeAndKeywords()
         {
-            Monster monster = filled();
+            Monster monster = new Monster();
             addPower(monster, "Breath", "Close", "Standard", "Recharge 5+").keywords = "Fire";
             addPower(monster, "Tail", "Melee", "None", "");
             string html = export(monster);
